@@ -205,11 +205,12 @@ namespace ExpGrabFix
         }
 
         /// <summary>
-        /// Called on game shutdown and on each new session; it currently clears nothing, so the
-        /// counter and peak cooldown carry over between sessions.
+        /// Called on game shutdown and on each new session; it resets the held-ticks counter, while
+        /// the peak cooldown carries over between sessions.
         /// </summary>
         private void ClearMemory()
         {
+            timeHoldingCreature = 0;
         }
 
     } //end of plugin

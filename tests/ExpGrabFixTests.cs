@@ -166,5 +166,19 @@ namespace ExpGrabFix.Tests
             Assert.Contains("more than 5 ticks already", labels[8].text);
             Assert.All(boxes.Skip(1), box => Assert.False(box.greyedOut));
         }
+
+        [Fact]
+        public void NewSessionOrShutdownClearsTheHeldTicks()
+        {
+            var game = new RainWorldGame();
+            foreach (var clear in new System.Action[] { () => new GameSession(game), game.ShutDownProcess })
+            {
+                Hold(Artificer(), new Creature(), 6);
+                clear();
+                var player = new Player { SlugCatClass = MoreSlugcatsEnums.SlugcatStatsName.Artificer, pyroJumpped = true };
+                player.SlugcatGrab(new Creature(), 0);
+                Assert.Null(player.grasps[0]);
+            }
+        }
     }
 }

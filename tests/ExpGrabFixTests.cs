@@ -152,19 +152,15 @@ namespace ExpGrabFix.Tests
             var boxes = items.OfType<OpCheckBox>().ToArray();
             var labels = items.OfType<OpLabel>().ToArray();
 
-            slider.value = 1;
-            boxes[0].value = false;
-            options.Update();
-            Assert.Contains("Less Than 1 tick AND", labels[3].text);
-            Assert.Contains("more than 1 tick already", labels[8].text);
-            Assert.All(boxes.Skip(1), box => Assert.True(box.greyedOut));
-
-            slider.value = 5;
-            boxes[0].value = true;
-            options.Update();
-            Assert.Contains("Less Than 5 ticks AND", labels[3].text);
-            Assert.Contains("more than 5 ticks already", labels[8].text);
-            Assert.All(boxes.Skip(1), box => Assert.False(box.greyedOut));
+            foreach (var (delay, ticks, enabled) in new[] { (1, "1 tick", false), (5, "5 ticks", true) })
+            {
+                slider.value = delay;
+                boxes[0].value = enabled;
+                options.Update();
+                Assert.Contains($"Less Than {ticks} AND", labels[3].text);
+                Assert.Contains($"more than {ticks} already", labels[8].text);
+                Assert.All(boxes.Skip(1), box => Assert.Equal(!enabled, box.greyedOut));
+            }
         }
 
         [Fact]

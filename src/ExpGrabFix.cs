@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using static SlugcatStats;
 using UnityEngine;
 using BepInEx;
@@ -17,7 +18,8 @@ namespace ExpGrabFix
 
 
         // in-game param
-        private int timeHoldingCreature = 0;
+        // ticks each player has held a creature, so co-op partners keep their own count
+        private readonly Dictionary<Player, int> timeHoldingCreatureByPlayer = new Dictionary<Player, int>();
         private float maxParryCD = 21;
         private string modPreset = "[Explosion Grab Fix] ";
 
@@ -75,6 +77,7 @@ namespace ExpGrabFix
 
                         if (cr != null)
                         {
+                            timeHoldingCreatureByPlayer.TryGetValue(self, out int timeHoldingCreature);
                             bool isHoldingCreature = false;
                             int holdsThisOne = -1;
                             // Only the first grasp holding a creature is checked each tick;
@@ -126,6 +129,7 @@ namespace ExpGrabFix
                                     timeHoldingCreature = options.timeDelay_c.Value;
                                 }
                             }
+                            timeHoldingCreatureByPlayer[self] = timeHoldingCreature;
                         }
                     }
                     // The original update runs after the drop so the game processes this tick with
@@ -138,6 +142,7 @@ namespace ExpGrabFix
                 {
                     // Uses the same timing test as the drop in Player.Update, so a grab made
                     // inside the window is refused before it can be held.
+                    timeHoldingCreatureByPlayer.TryGetValue(n, out int timeHoldingCreature);
                     if (options.enabled_c.Value && ((((SlugcatStats.Name)n.SlugCatClass == MoreSlugcats.MoreSlugcatsEnums.SlugcatStatsName.Artificer)) || Expedition.ExpeditionGame.explosivejump)
                         && (obj is Creature && creatureTest(obj))
                             && (n.pyroJumpped || n.pyroParryCooldown > maxParryCD - options.timeDelay_c.Value)
@@ -205,12 +210,12 @@ namespace ExpGrabFix
         }
 
         /// <summary>
-        /// Called on game shutdown and on each new session; it resets the held-ticks counter, while
-        /// the peak cooldown carries over between sessions.
+        /// Called on game shutdown and on each new session; it resets every player's held-ticks
+        /// counter, while the peak cooldown carries over between sessions.
         /// </summary>
         private void ClearMemory()
         {
-            timeHoldingCreature = 0;
+            timeHoldingCreatureByPlayer.Clear();
         }
 
     } //end of plugin

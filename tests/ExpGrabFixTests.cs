@@ -81,6 +81,19 @@ namespace ExpGrabFix.Tests
             player.pyroJumpped = true;
             player.Update(false);
             Assert.Same(prey, player.grasps[0]?.grabbed);
+
+            // In co-op each player counts its own hold: an empty-handed partner's updates don't reset it.
+            player = Artificer();
+            var partner = Artificer();
+            player.SlugcatGrab(prey, 0);
+            for (int i = 0; i < 5; i++)
+            {
+                player.Update(false);
+                partner.Update(false);
+            }
+            player.pyroJumpped = true;
+            player.Update(false);
+            Assert.Same(prey, player.grasps[0]?.grabbed);
         }
 
         [Fact]
@@ -169,11 +182,12 @@ namespace ExpGrabFix.Tests
             var game = new RainWorldGame();
             foreach (var clear in new System.Action[] { () => new GameSession(game), game.ShutDownProcess })
             {
-                Hold(Artificer(), new Creature(), 6);
+                var player = Artificer();
+                Hold(player, new Creature(), 6);
                 clear();
-                var player = new Player { SlugCatClass = MoreSlugcatsEnums.SlugcatStatsName.Artificer, pyroJumpped = true };
-                player.SlugcatGrab(new Creature(), 0);
-                Assert.Null(player.grasps[0]);
+                player.pyroJumpped = true;
+                player.SlugcatGrab(new Creature(), 1);
+                Assert.Null(player.grasps[1]);
             }
         }
     }

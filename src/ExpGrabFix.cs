@@ -63,7 +63,7 @@ namespace ExpGrabFix
                 // remove dropped creatures
                 On.Player.Update += (orig, self, eu) =>
                 {
-                    if (options.enabled_c.Value && (((SlugcatStats.Name)self.SlugCatClass == MoreSlugcats.MoreSlugcatsEnums.SlugcatStatsName.Artificer) || Expedition.ExpeditionGame.explosivejump))
+                    if (options.enabled_c.Value && (self.SlugCatClass == MoreSlugcats.MoreSlugcatsEnums.SlugcatStatsName.Artificer || Expedition.ExpeditionGame.explosivejump))
                     {
                         // Keeps the largest cooldown ever seen so the parry window tracks the real
                         // peak even if it exceeds the starting guess of 21; it only grows, never
@@ -117,12 +117,12 @@ namespace ExpGrabFix
                             {
                                 if (creatureTest(cr.grasps[holdsThisOne].grabbed))
                                 {
-                                    UnityEngine.Debug.Log($"{modPreset}Dropped {((cr.grasps[holdsThisOne].grabbed as Creature))} in hand slot {holdsThisOne} at ticks held = {timeHoldingCreature} (< {options.timeDelay_c.Value})");
+                                    UnityEngine.Debug.Log($"{modPreset}Dropped {cr.grasps[holdsThisOne].grabbed} in hand slot {holdsThisOne} at ticks held = {timeHoldingCreature} (< {options.timeDelay_c.Value})");
                                     self.ReleaseGrasp(holdsThisOne);
                                 }
                                 else
                                 {
-                                    UnityEngine.Debug.Log($"{modPreset}Attempted to Drop {((cr.grasps[holdsThisOne].grabbed as Creature))} at ticks held = {timeHoldingCreature} (< {options.timeDelay_c.Value}), but they are protected by Remix Setting :3");
+                                    UnityEngine.Debug.Log($"{modPreset}Attempted to Drop {cr.grasps[holdsThisOne].grabbed} at ticks held = {timeHoldingCreature} (< {options.timeDelay_c.Value}), but they are protected by Remix Setting :3");
                                     // Setting the counter to the delay marks an exempt creature as
                                     // held long enough, so later ticks of the same hold stop
                                     // retrying the drop.
@@ -143,7 +143,7 @@ namespace ExpGrabFix
                     // Uses the same timing test as the drop in Player.Update, so a grab made
                     // inside the window is refused before it can be held.
                     timeHoldingCreatureByPlayer.TryGetValue(n, out int timeHoldingCreature);
-                    if (options.enabled_c.Value && ((((SlugcatStats.Name)n.SlugCatClass == MoreSlugcats.MoreSlugcatsEnums.SlugcatStatsName.Artificer)) || Expedition.ExpeditionGame.explosivejump)
+                    if (options.enabled_c.Value && (n.SlugCatClass == MoreSlugcats.MoreSlugcatsEnums.SlugcatStatsName.Artificer || Expedition.ExpeditionGame.explosivejump)
                         && (obj is Creature && creatureTest(obj))
                             && (n.pyroJumpped || n.pyroParryCooldown > maxParryCD - options.timeDelay_c.Value)
                                 && timeHoldingCreature < options.timeDelay_c.Value)
@@ -152,13 +152,13 @@ namespace ExpGrabFix
                         // creatureTest.
                         if (creatureTest(obj))
                         {
-                            UnityEngine.Debug.Log($"{modPreset}Blocked a grabbing attempt on {((obj as Creature))} at ticks held = {timeHoldingCreature} (< {options.timeDelay_c.Value})!");
+                            UnityEngine.Debug.Log($"{modPreset}Blocked a grabbing attempt on {obj} at ticks held = {timeHoldingCreature} (< {options.timeDelay_c.Value})!");
                             // Returning without calling the original cancels the grab entirely.
                             return;
                         }
                         else
                         {
-                            UnityEngine.Debug.Log($"{modPreset}Attempted to block grabbing of {((obj as Creature))} at ticks held = {timeHoldingCreature} (< {options.timeDelay_c.Value}), but they are protected by Remix Setting xwx");
+                            UnityEngine.Debug.Log($"{modPreset}Attempted to block grabbing of {obj} at ticks held = {timeHoldingCreature} (< {options.timeDelay_c.Value}), but they are protected by Remix Setting xwx");
 
                         }
                     }

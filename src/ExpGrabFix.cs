@@ -69,68 +69,59 @@ namespace ExpGrabFix
                         // peak even if it exceeds the starting guess of 21; it only grows, never
                         // shrinks.
                         maxParryCD = Math.Max(maxParryCD, self.pyroParryCooldown);
-                        Creature? cr = null;
-                        if (self != null)
-                            cr = self;
-                        else
-                            UnityEngine.Debug.Log($"self is null!");
-
-                        if (cr != null)
+                        timeHoldingCreatureByPlayer.TryGetValue(self, out int timeHoldingCreature);
+                        bool isHoldingCreature = false;
+                        int holdsThisOne = -1;
+                        // Only the first grasp holding a creature is checked each tick;
+                        // creatures in later hands are left alone until the earlier one is
+                        // released.
+                        for (int i = 0; i < self.grasps.Length; i++)
                         {
-                            timeHoldingCreatureByPlayer.TryGetValue(self, out int timeHoldingCreature);
-                            bool isHoldingCreature = false;
-                            int holdsThisOne = -1;
-                            // Only the first grasp holding a creature is checked each tick;
-                            // creatures in later hands are left alone until the earlier one is
-                            // released.
-                            for (int i = 0; i < self.grasps.Length; i++)
+                            if (self.grasps[i] != null && self.grasps[i].grabbed is Creature)
                             {
-                                if (cr.grasps[i] != null && cr.grasps[i].grabbed is Creature)
-                                {
-                                    isHoldingCreature = true;
-                                    holdsThisOne = i;
-                                    break;
-                                }
+                                isHoldingCreature = true;
+                                holdsThisOne = i;
+                                break;
                             }
+                        }
 
-                            if (isHoldingCreature)
+                        if (isHoldingCreature)
+                        {
+                            // The counter stops at twice the delay so it cannot overflow while
+                            // something is held; any value at or above the delay already
+                            // counts as held long enough, e.g. delay 5 caps it at 10.
+                            if (timeHoldingCreature < 2 * options.timeDelay_c.Value)
+                                timeHoldingCreature++;
+                        }
+                        else
+                        {
+                            // Resets as soon as no hand holds a creature, so the next grab
+                            // starts a fresh window.
+                            timeHoldingCreature = 0;
+                        }
+
+                        // Treats the player as just exploded when the jump flag is set or the
+                        // parry cooldown is still within the delay of its largest seen value;
+                        // with max 21 and delay 5 that means cooldown above 16.
+                        if ((self.pyroJumpped || self.pyroParryCooldown > maxParryCD - options.timeDelay_c.Value)
+                            && timeHoldingCreature < options.timeDelay_c.Value
+                            && holdsThisOne > -1)
+                        {
+                            if (creatureTest(self.grasps[holdsThisOne].grabbed))
                             {
-                                // The counter stops at twice the delay so it cannot overflow while
-                                // something is held; any value at or above the delay already
-                                // counts as held long enough, e.g. delay 5 caps it at 10.
-                                if (timeHoldingCreature < 2 * options.timeDelay_c.Value)
-                                    timeHoldingCreature++;
+                                UnityEngine.Debug.Log($"{modPreset}Dropped {self.grasps[holdsThisOne].grabbed} in hand slot {holdsThisOne} at ticks held = {timeHoldingCreature} (< {options.timeDelay_c.Value})");
+                                self.ReleaseGrasp(holdsThisOne);
                             }
                             else
                             {
-                                // Resets as soon as no hand holds a creature, so the next grab
-                                // starts a fresh window.
-                                timeHoldingCreature = 0;
+                                UnityEngine.Debug.Log($"{modPreset}Attempted to Drop {self.grasps[holdsThisOne].grabbed} at ticks held = {timeHoldingCreature} (< {options.timeDelay_c.Value}), but they are protected by Remix Setting :3");
+                                // Setting the counter to the delay marks an exempt creature as
+                                // held long enough, so later ticks of the same hold stop
+                                // retrying the drop.
+                                timeHoldingCreature = options.timeDelay_c.Value;
                             }
-
-                            // Treats the player as just exploded when the jump flag is set or the
-                            // parry cooldown is still within the delay of its largest seen value;
-                            // with max 21 and delay 5 that means cooldown above 16.
-                            if ((self.pyroJumpped || self.pyroParryCooldown > maxParryCD - options.timeDelay_c.Value)
-                                && timeHoldingCreature < options.timeDelay_c.Value
-                                && holdsThisOne > -1)
-                            {
-                                if (creatureTest(cr.grasps[holdsThisOne].grabbed))
-                                {
-                                    UnityEngine.Debug.Log($"{modPreset}Dropped {cr.grasps[holdsThisOne].grabbed} in hand slot {holdsThisOne} at ticks held = {timeHoldingCreature} (< {options.timeDelay_c.Value})");
-                                    self.ReleaseGrasp(holdsThisOne);
-                                }
-                                else
-                                {
-                                    UnityEngine.Debug.Log($"{modPreset}Attempted to Drop {cr.grasps[holdsThisOne].grabbed} at ticks held = {timeHoldingCreature} (< {options.timeDelay_c.Value}), but they are protected by Remix Setting :3");
-                                    // Setting the counter to the delay marks an exempt creature as
-                                    // held long enough, so later ticks of the same hold stop
-                                    // retrying the drop.
-                                    timeHoldingCreature = options.timeDelay_c.Value;
-                                }
-                            }
-                            timeHoldingCreatureByPlayer[self] = timeHoldingCreature;
                         }
+                        timeHoldingCreatureByPlayer[self] = timeHoldingCreature;
                     }
                     // The original update runs after the drop so the game processes this tick with
                     // the grasp already released.

@@ -129,14 +129,14 @@ namespace ExpGrabFix
                 };
 
                 // prevent grasping
-                On.Player.SlugcatGrab += (m, n, obj, graspUsed) =>
+                On.Player.SlugcatGrab += (orig, self, obj, graspUsed) =>
                 {
                     // Uses the same timing test as the drop in Player.Update, so a grab made
                     // inside the window is refused before it can be held.
-                    timeHoldingCreatureByPlayer.TryGetValue(n, out int timeHoldingCreature);
-                    if (options.enabled_c.Value && (n.SlugCatClass == MoreSlugcats.MoreSlugcatsEnums.SlugcatStatsName.Artificer || Expedition.ExpeditionGame.explosivejump)
+                    timeHoldingCreatureByPlayer.TryGetValue(self, out int timeHoldingCreature);
+                    if (options.enabled_c.Value && (self.SlugCatClass == MoreSlugcats.MoreSlugcatsEnums.SlugcatStatsName.Artificer || Expedition.ExpeditionGame.explosivejump)
                         && (obj is Creature && creatureTest(obj))
-                            && (n.pyroJumpped || n.pyroParryCooldown > maxParryCD - options.timeDelay_c.Value)
+                            && (self.pyroJumpped || self.pyroParryCooldown > maxParryCD - options.timeDelay_c.Value)
                                 && timeHoldingCreature < options.timeDelay_c.Value)
                     {
                         // Always true here, since the outer condition already required
@@ -154,7 +154,7 @@ namespace ExpGrabFix
                         }
                     }
 
-                    m(n, obj, graspUsed);
+                    orig(self, obj, graspUsed);
                 };
 
                 // clean up

@@ -21,7 +21,7 @@ namespace ExpGrabFix
         // ticks each player has held a creature, so co-op partners keep their own count
         private readonly Dictionary<Player, int> timeHoldingCreatureByPlayer = new Dictionary<Player, int>();
         private float maxParryCD = 21;
-        private string modPreset = "[Explosion Grab Fix] ";
+        private string logPrefix = "[Explosion Grab Fix] ";
 
 
         public ExpGrabFix() //constructor
@@ -109,12 +109,12 @@ namespace ExpGrabFix
                         {
                             if (creatureTest(self.grasps[holdsThisOne].grabbed))
                             {
-                                UnityEngine.Debug.Log($"{modPreset}Dropped {self.grasps[holdsThisOne].grabbed} in hand slot {holdsThisOne} at ticks held = {timeHoldingCreature} (< {options.timeDelay_c.Value})");
+                                UnityEngine.Debug.Log($"{logPrefix}Dropped {self.grasps[holdsThisOne].grabbed} in hand slot {holdsThisOne} at ticks held = {timeHoldingCreature} (< {options.timeDelay_c.Value})");
                                 self.ReleaseGrasp(holdsThisOne);
                             }
                             else
                             {
-                                UnityEngine.Debug.Log($"{modPreset}Attempted to Drop {self.grasps[holdsThisOne].grabbed} at ticks held = {timeHoldingCreature} (< {options.timeDelay_c.Value}), but they are protected by Remix Setting :3");
+                                UnityEngine.Debug.Log($"{logPrefix}Attempted to Drop {self.grasps[holdsThisOne].grabbed} at ticks held = {timeHoldingCreature} (< {options.timeDelay_c.Value}), but they are protected by Remix Setting :3");
                                 // Setting the counter to the delay marks an exempt creature as
                                 // held long enough, so later ticks of the same hold stop
                                 // retrying the drop.
@@ -143,13 +143,13 @@ namespace ExpGrabFix
                         // creatureTest.
                         if (creatureTest(obj))
                         {
-                            UnityEngine.Debug.Log($"{modPreset}Blocked a grabbing attempt on {obj} at ticks held = {timeHoldingCreature} (< {options.timeDelay_c.Value})!");
+                            UnityEngine.Debug.Log($"{logPrefix}Blocked a grabbing attempt on {obj} at ticks held = {timeHoldingCreature} (< {options.timeDelay_c.Value})!");
                             // Returning without calling the original cancels the grab entirely.
                             return;
                         }
                         else
                         {
-                            UnityEngine.Debug.Log($"{modPreset}Attempted to block grabbing of {obj} at ticks held = {timeHoldingCreature} (< {options.timeDelay_c.Value}), but they are protected by Remix Setting xwx");
+                            UnityEngine.Debug.Log($"{logPrefix}Attempted to block grabbing of {obj} at ticks held = {timeHoldingCreature} (< {options.timeDelay_c.Value}), but they are protected by Remix Setting xwx");
 
                         }
                     }

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using static SlugcatStats;
 using UnityEngine;
 using BepInEx;
 using Menu.Remix.MixedUI;
 using Menu.Remix.MixedUI.ValueTypes;
-using static Kittehface.Framework20.MachineConnectorProperties;
 
 namespace ExpGrabFix
 {

@@ -66,11 +66,6 @@ namespace Expedition
     }
 }
 
-namespace Kittehface.Framework20
-{
-    public static class MachineConnectorProperties { }
-}
-
 public class RainWorld
 {
     public void OnModsInit() => On.RainWorld.ChainOnModsInit(self => { })(this);
